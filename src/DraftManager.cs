@@ -8,6 +8,12 @@ using UnityEngine.UI;
 
 using Random = UnityEngine.Random;
 
+public enum ObjectType
+{
+    Card,
+    Relic
+}
+
 public class DraftManager : MonoBehaviour
 {
     [Header("---DraftManager Variables---")]

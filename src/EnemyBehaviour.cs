@@ -5,6 +5,20 @@ using System.Linq;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 
+public enum EnemyType
+{
+    Offensive,
+    Defensive,
+    Generalist
+}
+
+public enum ActionType
+{
+    Attack,
+    Shield,
+    Heal
+}
+
 /// <summary>
 /// Drives one enemy: spawns it, plans intents each turn from weighted chances, then carries them
 /// out during the enemy turn.

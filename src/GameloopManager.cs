@@ -3,6 +3,14 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
+public enum Phase
+{
+    None,
+    Player,
+    Enemy,
+    Shop
+}
+
 public class GameloopManager : MonoBehaviour
 {
     [Header("---Game Variables---")]

@@ -6,6 +6,15 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
+public enum TriggerContext
+{
+    CardPlayed,
+    EffectTriggered,
+    RelicTriggered,
+    AttackStarted,
+    AttackEnded
+}
+
 public class RelicManager : MonoBehaviour
 {
     [Header("---Relic Collections---")]

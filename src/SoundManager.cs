@@ -3,6 +3,13 @@ using System.Collections;
 using UnityEngine;
 using DG.Tweening;
 
+public enum PlaySource
+{
+    Music,
+    SFX,
+    UI
+}
+
 public class SoundManager : MonoBehaviour
 {
     public static SoundManager Instance;
