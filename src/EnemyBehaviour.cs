@@ -161,8 +161,8 @@ public class EnemyBehaviour : MonoBehaviour
         var _difficulty = gameLoopManager.Difficulty;
         var intentAmount = CalculateIntentAmount(_difficulty);
 
-        // The bound is inclusive, so this adds intentAmount + 1 intents and at least one.
-        for (int i = 0; i <= intentAmount; i++)
+        // Adds intentAmount intents, at least one.
+        for (int i = 0; i < intentAmount; i++)
         {
             // The integer overload excludes the upper bound, so the roll is 1 to 100.
             var randomRoll = UnityEngine.Random.Range(1, 101);
@@ -334,9 +334,9 @@ public class EnemyBehaviour : MonoBehaviour
     
     private bool EnemyCanKillPlayer()
     {
-        // Uses 2 + AttackVariance, the exclusive upper bound of the base damage roll in
-        // GetActionOfType, raised to the difficulty.
-        double enemyMaxDamage = ScaleExpoByDifficulty(2+_currentEnemy.AttackVariance, gameLoopManager.Difficulty);
+        // Uses 1 + AttackVariance, the largest base damage roll in GetActionOfType, raised to the
+        // difficulty.
+        double enemyMaxDamage = ScaleExpoByDifficulty(1+_currentEnemy.AttackVariance, gameLoopManager.Difficulty);
         if(enemyMaxDamage > playerManager.PlayerHealth)
         {
             return true;
@@ -347,8 +347,8 @@ public class EnemyBehaviour : MonoBehaviour
     public void ExecuteIntent()
     {
         double totalDamageTaken = 0, totalShieldTaken = 0, totalHealTaken = 0;
-        // Stops only below 0; an enemy at exactly 0 still acts.
-        if(_health < 0 )
+        // A dead enemy, at 0 health or below, does not act.
+        if(_health <= 0 )
         {
              return;
             
