@@ -49,9 +49,9 @@ static partial class Scenes
         };
         enemies = new List<EnemyData>
         {
-            Enemy("Brute", EnemyType.Offensive, 60, 25, 15, 12, 0, 4),
-            Enemy("Golem", EnemyType.Defensive, 30, 45, 25, 15, 2, 2),
-            Enemy("Bandit", EnemyType.Generalist, 50, 30, 20, 10, 0, 3),
+            Enemy("Brute", EnemyType.Offensive, 60, 25, 15, 3, 0, 2),
+            Enemy("Golem", EnemyType.Defensive, 30, 45, 25, 2, 1, 2),
+            Enemy("Bandit", EnemyType.Generalist, 50, 30, 20, 2, 0, 2),
         };
         player = Model("PlayerModel");
         Engine.assets = false;

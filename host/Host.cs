@@ -204,10 +204,14 @@ public static class Host
 
     static IEnumerable<GameObject> Below(Transform t) => t.children.ToList().SelectMany(Below).Prepend(t.gameObject);
 
-    // Inactive objects and all under a disabled Canvas are hidden; a disabled Graphic hides its object.
+    // Inactive objects, objects off the screen and all under a disabled Canvas are hidden; a disabled
+    // Graphic hides its object.
     internal static bool Visible(GameObject g)
     {
-        if (!g.activeInHierarchy) return false;
+        var p = g.transform.position;
+        var size = ((RectTransform)g.transform).sizeDelta;
+        if (!g.activeInHierarchy || Math.Abs(p.x - Screen.width / 2) > (Screen.width + size.x) / 2
+            || Math.Abs(p.y - Screen.height / 2) > (Screen.height + size.y) / 2) return false;
         for (var t = g.transform; t != null; t = t.parent)
             if (t.GetComponent<Canvas>() is Canvas c && !c.enabled) return false;
         var graphics = g.components.OfType<Graphic>().ToList();

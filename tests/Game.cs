@@ -21,6 +21,7 @@ static class Game
         PlayerPrefs.values = null;
         Console.SetOut(log = new StringWriter());
         Host.Start();
+        Host.Run("wait 1");
     }
 
     // Runs commands and returns what they printed.

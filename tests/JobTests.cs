@@ -40,7 +40,7 @@ public class JobTests
     public void Settings_ShowSaveAndRestoreTheVolumes()
     {
         Game.Start();
-        var output = Game.Run("wait 0.1", "click SettingsButton", "slide SFXSlider 30", "look");
+        var output = Game.Run("click SettingsButton", "slide SFXSlider 30", "look");
         Assert.EndsWith(": 30", Game.Line(output, "SFXValue"));
         Assert.Null(Game.Line(Game.Run("wait 0.1", "look"), "SFXValue"));
         Assert.Equal(0.3f, Game.Get<SoundManager>().sfxSource.volume, 3);
@@ -52,7 +52,7 @@ public class JobTests
         Assert.Equal(30, Game.Find("SFXSlider").GetComponent<Slider>().value);
         Assert.Equal(0.3f, Game.Get<SoundManager>().sfxSource.volume, 3);
 
-        Game.Run("click PlayButton", "wait 1", "key Escape");
+        Game.Run("wait 1", "click PlayButton", "wait 1", "key Escape");
         Assert.True(Game.Get<SettingScript>().gameObject.activeSelf);
         Game.Run("click CloseSettingsButton");
         Assert.False(Game.Get<SettingScript>().gameObject.activeSelf);
@@ -387,7 +387,7 @@ public class JobTests
     {
         Game.Start();
         var sound = Game.Get<SoundManager>();
-        var output = Game.Run("wait 0.1", "hover PlayButton", "hover SettingsButton");
+        var output = Game.Run("hover PlayButton", "hover SettingsButton");
         Assert.Equal(new[] { "ButtonEnter" }, sound.uiSource.oneShots.Select(c => c.name));
         Assert.Contains("wait longer", output);
         Game.Run("wait 0.1", "click TutorialButton");

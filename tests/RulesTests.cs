@@ -37,7 +37,7 @@ public class RulesTests
         // Brute 60/25/15, Golem 30/45/25, Bandit 50/30/20, every multiplier 2.
         Assert.Equal("42.9 35.7 21.4", Weights(EnemyType.Offensive, 10, 100));
         Assert.Equal("85.7 8.9 5.4", Weights(EnemyType.Offensive, 100, 20));
-        Assert.Equal("92.3 4.8 2.9", Weights(EnemyType.Offensive, 100, 4));
+        Assert.Equal("92.3 4.8 2.9", Weights(EnemyType.Offensive, 100, 2.5));
         Assert.Equal("40 60 0", Weights(EnemyType.Defensive, 100, 20));
         Assert.Equal("17.6 52.9 29.4", Weights(EnemyType.Defensive, 20, 90));
         Assert.Equal("87 13 0", Weights(EnemyType.Generalist, 100, 2.5));
