@@ -13,7 +13,6 @@ public static class Host
 {
     static List<GameObject> hovered = new List<GameObject>();
     static GameObject held;
-    static Vector2 pointer;
 
     public static void Main()
     {
@@ -100,13 +99,7 @@ public static class Host
         Input.held.Remove(key);
     }
 
-    static PointerEventData Data() => new PointerEventData { position = pointer };
-
-    static void Point(Vector2 position)
-    {
-        pointer = position;
-        Input.pointer = position;
-    }
+    static PointerEventData Data() => new PointerEventData { position = Input.pointer };
 
     // Calls the handlers of type T on one object.
     static bool Send<T>(GameObject g, Action<T> call)
@@ -128,7 +121,7 @@ public static class Host
     {
         var now = new List<GameObject>();
         for (var t = g?.transform; t != null; t = t.parent) now.Add(t.gameObject);
-        if (g != null) Point((Vector2)g.transform.position + new Vector2(15, 15));
+        if (g != null) Input.pointer = (Vector2)g.transform.position + new Vector2(15, 15);
         foreach (var left in hovered.Except(now).ToList()) Send<IPointerExitHandler>(left, h => h.OnPointerExit(Data()));
         foreach (var entered in now.Except(hovered).ToList()) Send<IPointerEnterHandler>(entered, h => h.OnPointerEnter(Data()));
         hovered = now;
@@ -155,14 +148,14 @@ public static class Host
     static void Drag(GameObject g, Vector2 to)
     {
         Step(() => Press(g));
-        var from = pointer;
+        Vector2 from = Input.pointer;
         for (int i = 1; i <= 20; i++)
         {
             var data = new PointerEventData { position = from + (to - from) * (i / 20f) };
-            data.delta = data.position - pointer;
+            data.delta = data.position - (Vector2)Input.pointer;
             Step(() =>
             {
-                Point(data.position);
+                Input.pointer = data.position;
                 if (i == 1) Bubble<IBeginDragHandler>(g, h => h.OnBeginDrag(data));
                 Bubble<IDragHandler>(g, h => h.OnDrag(data));
             });
@@ -195,7 +188,7 @@ public static class Host
 
     static bool Under(GameObject g)
     {
-        var offset = pointer - (Vector2)g.transform.position;
+        var offset = (Vector2)Input.pointer - (Vector2)g.transform.position;
         var size = ((RectTransform)g.transform).sizeDelta;
         return Math.Abs(offset.x) <= size.x / 2 && Math.Abs(offset.y) <= size.y / 2;
     }

@@ -90,7 +90,8 @@ public class CardEffectResolver : MonoBehaviour
 
         for (int i = 0; i < gameManager.engagedCards.Count; i++)
         {
-            // The count is read before the card plays, so a card that adds plays replays the cards after it, not itself without end.
+            // Read before the card plays, so a card that adds plays replays the cards after it,
+            // not itself without end.
             for (int j = 0, plays = cardPlayCount; j < plays; j++)
             {
                 Debug.Log("Card played: " + i);
