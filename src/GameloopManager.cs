@@ -31,6 +31,7 @@ public class GameloopManager : MonoBehaviour
     [SerializeField]
     private RawImage draftBackgroundImage;
     private Vector2 originalInterfacePos;
+    private Sequence draftSequence;
     private SettingScript settingScript;
     private EnemyUI enemyUI;
     private VictoryScreenManager victoryScreenManager;
@@ -149,7 +150,9 @@ public class GameloopManager : MonoBehaviour
 
     private void draftPhase(bool isDrafting)
     {
-        Sequence sequence = DOTween.Sequence();
+        // A reward taken while the draft still slides in must not let the old sequence hide the interface.
+        draftSequence?.Kill();
+        Sequence sequence = draftSequence = DOTween.Sequence();
         if (isDrafting)
         {
             soundManager.PlaySound("DraftTheme", PlaySource.Music);

@@ -17,6 +17,8 @@ namespace DG.Tweening
         internal bool complete, killed;
         internal TweenCallback onComplete;
 
+        public void Kill() => killed = true;
+
         public YieldInstruction WaitForCompletion() => new WaitUntilTrue(() => complete || killed);
 
         // Runs dt of game time; returns the time left over once the tween is done, else -1.

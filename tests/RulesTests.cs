@@ -180,6 +180,17 @@ public class RulesTests
         Assert.Equal("1 1 1 2 2R 2 2 2 3 3R", string.Join(" ", seen));
     }
 
+    [Fact]
+    public void Gameloop_ARewardTakenWhileTheDraftSlidesInLeavesTheFightOnScreen()
+    {
+        Fight();
+        EventManager.EnemyDied();
+        Game.Until("Enemies faced: 1");
+        var output = Game.Run("wait 0.3", "click SkipButton", "wait 1.5", "look");
+        Assert.NotNull(Game.Line(output, "EndTurnButton"));
+        Assert.Equal(7, Cards.hand.Count(Host.Visible));
+    }
+
     // Plays the named cards from the fight and returns the resolver's numbers and the player's animation.
     static string Resolve(params string[] names)
     {
