@@ -19,14 +19,14 @@ static partial class Scenes
     // Sets fields by name, private ones too, as the inspector does: name, value, name, value...
     internal static void Wire(object target, params object[] pairs)
     {
-        for (int i = 0; i < pairs.Length; i += 2)
-        {
-            var type = target.GetType();
-            FieldInfo field = null;
-            for (; field == null; type = type.BaseType)
-                field = type.GetField((string)pairs[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            field.SetValue(target, pairs[i + 1]);
-        }
+        for (int i = 0; i < pairs.Length; i += 2) Field(target, (string)pairs[i]).SetValue(target, pairs[i + 1]);
+    }
+
+    // The named field of the target's type or of a type it derives from.
+    internal static FieldInfo Field(object target, string name)
+    {
+        for (var type = target.GetType(); ; type = type.BaseType)
+            if (type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) is FieldInfo field) return field;
     }
 
     static GameObject Obj(string name, Transform parent, float x = 0, float y = 0, float width = 100, float height = 100)

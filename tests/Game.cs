@@ -39,16 +39,10 @@ static class Game
     public static GameObject Find(string name) => Host.Hierarchy().First(g => g.name == name);
     public static string Line(string output, string name) => output.Split('\n').FirstOrDefault(l => l.StartsWith(name + " @"))?.Trim();
 
-    public static T Field<T>(object o, string name) => (T)FieldInfo(o, name).GetValue(o);
-    public static void Set(object o, string name, object value) => FieldInfo(o, name).SetValue(o, value);
+    public static T Field<T>(object o, string name) => (T)Scenes.Field(o, name).GetValue(o);
+    public static void Set(object o, string name, object value) => Scenes.Wire(o, name, value);
     public static object Call(object o, string name, params object[] args) =>
         o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(o, args);
-
-    static FieldInfo FieldInfo(object o, string name)
-    {
-        for (var t = o.GetType(); ; t = t.BaseType)
-            if (t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) is FieldInfo f) return f;
-    }
 
     // Names g as a command does: its name and its place among the visible objects of that name.
     public static string Target(GameObject g) =>
