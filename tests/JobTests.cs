@@ -370,11 +370,10 @@ public class JobTests
         Game.Start();
         Game.ToFight();
         var manager = Game.Get<RelicManager>();
-        var relics = Game.Field<List<GameObject>>(manager, "activeRelics");
         var added = Object.Instantiate(manager.GetAllRelics()[0], Game.Find("DraftCanvas").transform);
         manager.AddRelic(added);
         Game.Run("wait 0.5");
-        relics = Game.Field<List<GameObject>>(manager, "activeRelics");
+        var relics = Game.Field<List<GameObject>>(manager, "activeRelics");
         Assert.Equal(added, relics[1]);
         Game.Run("drag " + Game.Target(added) + " 20 960", "wait 0.5");
         relics = Game.Field<List<GameObject>>(manager, "activeRelics");
