@@ -177,6 +177,7 @@ public class CardEffectResolver : MonoBehaviour
         {
             heal = 0;
             attackDamage = 0;
+            playerTakenDamage = 0;
             shield = 0;
             damageMult = 1;
             cardPlayCount = 1;

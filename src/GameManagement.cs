@@ -330,12 +330,13 @@ public class GameManagement : MonoBehaviour
 
     private IEnumerator<WaitForSeconds> SetDiscardPileInactive()
     {
+        List<GameObject> discarded = new List<GameObject>(discardPile); // An enemy's death shuffles them into the deck before the wait ends
         yield return new WaitForSeconds(0.30f + 0.01f);
 
-        for (int index = 0; index < discardPile.Count; index++)
+        for (int index = 0; index < discarded.Count; index++)
         {
-            discardPile[index].SetActive(false);
-            discardPile[index].GetComponent<CardUI>().isEngaged = false;
+            discarded[index].SetActive(false);
+            discarded[index].GetComponent<CardUI>().isEngaged = false;
         }
     }
 

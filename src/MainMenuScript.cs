@@ -67,7 +67,7 @@ public class MainMenuScript : MonoBehaviour
 
         titleCardRect.anchoredPosition = new Vector2(titleCardOriginalPos.x, Screen.height / 2 + titleCardRect.rect.height);
         mainChar.anchoredPosition = new Vector2(-Screen.width / 2 - mainChar.rect.width, mainCharOriginalPos.y);
-        buttonsRect.anchoredPosition = new Vector2(buttonsOriginalPos.x, -Screen.height / 2 - titleCardRect.rect.height);
+        buttonsRect.anchoredPosition = new Vector2(buttonsOriginalPos.x, -Screen.height / 2 - buttonsRect.rect.height);
         
 
         Sequence sequence = DOTween.Sequence();

@@ -203,7 +203,7 @@ public class RelicManager : MonoBehaviour
             if (relicUIScript.relicData.triggerContext == context)
             {
                 Debug.Log($"Relic has been triggered in context: {context}");
-                EventManager.RelicActivated(); //Event triggered
+                if (context != TriggerContext.RelicTriggered) EventManager.RelicActivated(); //Event triggered, but not by a relic reacting to one
                 yield return RelicShakeAnim(relic); // Visual effects play
 
                 relicUIScript.relicData.relicEffect.ApplyEffect(cardEffectResolver); //Resolves Relic Effect
@@ -216,7 +216,7 @@ public class RelicManager : MonoBehaviour
 
     IEnumerator RelicShakeAnim(GameObject relic)
     {
-        DOTween.Kill(relic);
+        DOTween.Kill(relic.transform);
 
         Tween shakeTween = relic.transform.transform.DOShakeRotation(0.10f, new Vector3(0, 0, 25f), 35, 45f, true);
 

@@ -3,7 +3,7 @@ using UnityEngine;
 
 public static class TextAssistant
 {
-    private static string _baseHighilightColorHexcode = "FF4D00";
+    private static string _baseHighilightColorHexcode = "#FF4D00";
 
     public static string HighlightNumbersInText(string _text, string _highlightColorHexcode = null)
     {

@@ -170,6 +170,7 @@ public class UIInterfaceManager : MonoBehaviour
         attackSection.AppendCallback(() =>
         {
             _damageIndicator.text = "";
+            previousDmg = 0;
         });
         attackSection.Append(damageIndicatorRect.DOAnchorPos(originalPositionDamage, 0.1f));
 
@@ -178,6 +179,7 @@ public class UIInterfaceManager : MonoBehaviour
         attackSection.AppendCallback(() =>
         {
             _healIndicator.text = "";
+            previousHeal = 0;
         });
         attackSection.Append(healIndicatorRect.DOAnchorPos(originalPositionHeal, 0.1f));
 
@@ -186,6 +188,7 @@ public class UIInterfaceManager : MonoBehaviour
         attackSection.AppendCallback(() =>
         {
             _shieldIndicator.text = "";
+            previousShield = 0;
         });
         attackSection.Append(shieldIndicatorRect.DOAnchorPos(originalPositionShield, 0.1f));
     }

@@ -209,15 +209,20 @@ public class RulesTests
     }
 
     [Fact]
-    public void Resolver_ReplaysTheCardsAfterAnEncoreAndPicksTheAnimation()
+    public void Resolver_ReplaysTheCardsAfterAnEncorePicksTheAnimationAndStartsEachTurnAfresh()
     {
         Fight();
         Game.Field<List<GameObject>>(Game.Get<RelicManager>(), "activeRelics").Clear();
+        CardEffectResolver.Instance.playerTakenDamage = 5;
         Assert.Equal("20 Heal: 0 Shield: 0 AttackAnim", Resolve("Encore", "Strike"));
         Assert.Equal("10 Heal: 0 Shield: 0 AttackAnim", Resolve("Strike", "Encore"));
         Assert.Equal("20 Heal: 0 Shield: 0 AttackAnim", Resolve("Strike", "Focus"));
         Assert.Equal("0 Heal: 16 Shield: 20 ShieldAnim", Resolve("Encore", "Guard", "Mend"));
         Assert.Equal("0 Heal: 8 Shield: 0 HealAnim", Resolve("Mend"));
+        Assert.Equal(0, CardEffectResolver.Instance.playerTakenDamage);
+        // The end of the turn cleared the indicator; the same heal next turn shows it again.
+        Game.Get<UIInterfaceManager>().UpdateAttackIndicator(0, 0, 8);
+        Assert.Equal("8", Game.Field<TMPro.TextMeshProUGUI>(Game.Get<UIInterfaceManager>(), "_healIndicator").text);
         Assert.Equal("0 Heal: 0 Shield: 0 ShieldAnim", Resolve("Swap"));
     }
 
@@ -229,9 +234,16 @@ public class RulesTests
         Game.Field<List<GameObject>>(manager, "activeRelics").Clear();
         foreach (var relic in manager.GetAllRelics().Where(r => r.name != "Crown"))
             manager.AddRelic(Object.Instantiate(relic, Cards.canvasTransform));
-        // Whetstone +3 damage at the start, Bandage +1 heal a card, Buckler +1 shield an effect, Magnifier +1 multiplier at the end.
-        Assert.Equal("26 Heal: 1 Shield: 1 AttackAnim", Resolve("Strike"));
-        Assert.Equal("46 Heal: 2 Shield: 2 AttackAnim", Resolve("Strike", "Strike"));
+        var echo = Object.Instantiate(manager.GetAllRelics().First(r => r.name == "Bandage"), Cards.canvasTransform);
+        var data = ScriptableObject.CreateInstance<RelicData>();
+        data.triggerContext = TriggerContext.RelicTriggered;
+        data.relicEffect = echo.GetComponent<RelicUI>().relicData.relicEffect;
+        echo.GetComponent<RelicUI>().relicData = data;
+        manager.AddRelic(echo);
+        // Whetstone +3 damage at the start, Bandage +1 heal a card, Buckler +1 shield an effect, Magnifier +1 multiplier
+        // at the end, and the echo +1 heal for each of their activations but not its own.
+        Assert.Equal("26 Heal: 5 Shield: 1 AttackAnim", Resolve("Strike"));
+        Assert.Equal("46 Heal: 8 Shield: 2 AttackAnim", Resolve("Strike", "Strike"));
     }
 
     [Fact]
@@ -273,6 +285,6 @@ public class RulesTests
     {
         Assert.Equal("Deal <i><color=#0000FF>10</color></i> damage, x2 and <i><color=#0000FF>3</color></i>.",
             TextAssistant.HighlightNumbersInText("Deal 10 damage, x2 and 3.", "#0000FF"));
-        Assert.Equal("<i><color=FF4D00>7</color></i>", TextAssistant.HighlightNumbersInText("7"));
+        Assert.Equal("<i><color=#FF4D00>7</color></i>", TextAssistant.HighlightNumbersInText("7"));
     }
 }
