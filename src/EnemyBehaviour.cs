@@ -146,8 +146,8 @@ public class EnemyBehaviour : MonoBehaviour
         _currentEnemy = _filteredEnemyData[index];
         // Health grows as baseHealth to the power of Difficulty, e.g. 3 at difficulty 4 gives 81;
         // a baseHealth of 1 stays 1 at any difficulty.
-        _health = _maxHealth = (double)Math.Pow((double)_currentEnemy.baseHealth, gameLoopManager.Difficulty);
-        _shield = (double)Math.Pow((double)_currentEnemy.shield, gameLoopManager.Difficulty);
+        _health = _maxHealth = Math.Pow(_currentEnemy.baseHealth, gameLoopManager.Difficulty);
+        _shield = Math.Pow(_currentEnemy.shield, gameLoopManager.Difficulty);
         // Loads the profile chances now so they are set before the first GenerateIntent.
         SetToBaseEnemyBehavior();
         Debug.Log("Current enemy:" + _currentEnemy.enemyModel);
