@@ -171,9 +171,9 @@ public class EnemyBehaviour : MonoBehaviour
             // current health of both sides.
             UpdateBehaviorWeights();
             var _actionType = ActionSelection(randomRoll);
-            EnemyIntent actionType = GetActionOfType(_currentEnemy.AttackVariance, _difficulty, _actionType);
+            EnemyIntent intent = GetActionOfType(_currentEnemy.AttackVariance, _difficulty, _actionType);
 
-            _pendingIntents.Add(actionType);
+            _pendingIntents.Add(intent);
         }
         enemyUI.ShowEnemyIntentIcons(_pendingIntents);
     }
