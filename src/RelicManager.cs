@@ -218,7 +218,7 @@ public class RelicManager : MonoBehaviour
     {
         DOTween.Kill(relic.transform);
 
-        Tween shakeTween = relic.transform.transform.DOShakeRotation(0.10f, new Vector3(0, 0, 25f), 35, 45f, true);
+        Tween shakeTween = relic.transform.DOShakeRotation(0.10f, new Vector3(0, 0, 25f), 35, 45f, true);
 
         yield return shakeTween.WaitForCompletion();
     }
